@@ -260,9 +260,9 @@ namespace Velvetia.Threeter
             DateTime dateTime = DateTime.Parse(arrayData[1] + " " + arrayData[2] + " " + arrayData[5]);
             dateTime = DateTime.Parse(dateTime.ToString("yyyy-MM-dd") + " " + arrayData[3]);
             // Example: "Mon Mar 15 11:48:02 +0000 2010" with a local offset of -3 hours gives
-            // 08:48:02. The last field reads as 0, and only the whole hours of the local offset
-            // are used.
-            return dateTime.AddHours(TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).Hours - Convert.ToInt32(arrayData[4]));
+            // 08:48:02. The last field reads as 0, and the whole local offset is added, minutes
+            // included.
+            return dateTime.AddHours(TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).TotalHours - Convert.ToInt32(arrayData[4]));
         }
     }
 }
