@@ -92,8 +92,14 @@ namespace Velvetia.Threeter
         /// </summary>
         public static String Password { get; set; }
 
+        /// <summary>
+        /// Endereço da API do Twitter
+        /// </summary>
+        public static String ApiUrl { get; set; }
+
         static TwitterManager()
         {
+            ApiUrl = "https://twitter.com/";
             // LoggedUserInfo is never null, but all its fields stay null until a lookup succeeds.
             LoggedUserInfo = new UserInfo();
         }
@@ -205,14 +211,13 @@ namespace Velvetia.Threeter
 
                 // Preenche os dados
                 UserInfo userInfo = new UserInfo();
-                // A missing element, or an empty one whose FirstChild is null, throws here. The
-                // catch then turns the whole lookup into null, so a profile with no location or
-                // site returns nothing.
-                userInfo.ScreenName = xmlResult.DocumentElement.SelectSingleNode("/user/screen_name").FirstChild.Value;
-                userInfo.Name = xmlResult.DocumentElement.SelectSingleNode("/user/name").FirstChild.Value;
-                userInfo.Location = xmlResult.DocumentElement.SelectSingleNode("/user/location").FirstChild.Value;
-                userInfo.Url = xmlResult.DocumentElement.SelectSingleNode("/user/url").FirstChild.Value;
-                userInfo.ProfileImageUrl = xmlResult.DocumentElement.SelectSingleNode("/user/profile_image_url").FirstChild.Value;
+                // An empty element gives String.Empty. A missing one throws here, and the catch
+                // then turns the whole lookup into null.
+                userInfo.ScreenName = xmlResult.DocumentElement.SelectSingleNode("/user/screen_name").InnerText;
+                userInfo.Name = xmlResult.DocumentElement.SelectSingleNode("/user/name").InnerText;
+                userInfo.Location = xmlResult.DocumentElement.SelectSingleNode("/user/location").InnerText;
+                userInfo.Url = xmlResult.DocumentElement.SelectSingleNode("/user/url").InnerText;
+                userInfo.ProfileImageUrl = xmlResult.DocumentElement.SelectSingleNode("/user/profile_image_url").InnerText;
 
                 return userInfo;
             }
@@ -233,7 +238,7 @@ namespace Velvetia.Threeter
         public static HttpWebResponse GetWebResponse(String urlParameters, String method)
         {
             //Objeto para chamada das funções do Twitter
-            HttpWebRequest protoHttpWebRequest = WebRequest.Create("https://twitter.com/" + urlParameters) as HttpWebRequest;
+            HttpWebRequest protoHttpWebRequest = WebRequest.Create(ApiUrl + urlParameters) as HttpWebRequest;
 
             //Envio os dados para a API do Twitter
             protoHttpWebRequest.Method = method;
