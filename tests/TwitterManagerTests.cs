@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Xml.Linq;
 using Velvetia.Threeter;
 using Xunit;
 
@@ -13,14 +12,6 @@ public class TwitterManagerTests
     public TwitterManagerTests()
     {
         TwitterManager.ApiUrl = "http://127.0.0.1:" + Api.Port + "/";
-    }
-
-    private static XElement LastStatus()
-    {
-        lock (Api.Statuses)
-        {
-            return Api.Statuses.Last();
-        }
     }
 
     [Fact]
@@ -38,8 +29,8 @@ public class TwitterManagerTests
         TwitterManager.Password = "segredo";
 
         Assert.Equal(String.Empty, TwitterManager.TestLogin("ana", "senha123"));
-        Assert.Equal(Messages.TestingMessage, (String)LastStatus().Element("text"));
-        Assert.Equal("ana", (String)LastStatus().Element("user").Element("screen_name"));
+        Assert.Equal(Messages.TestingMessage, (String)Api.Statuses.Last().Element("text"));
+        Assert.Equal("ana", (String)Api.Statuses.Last().Element("user").Element("screen_name"));
         Assert.Contains("401", TwitterManager.TestLogin("ana", "errada"));
         Assert.Equal("bruno", TwitterManager.Username);
         Assert.Equal("segredo", TwitterManager.Password);
@@ -51,7 +42,7 @@ public class TwitterManagerTests
         TwitterManager.Username = "ana";
         TwitterManager.Password = "senha123";
         Assert.Equal(String.Empty, TwitterManager.UpdateStatus("Olá & até já"));
-        Assert.Equal("Olá & até já", (String)LastStatus().Element("text"));
+        Assert.Equal("Olá & até já", (String)Api.Statuses.Last().Element("text"));
 
         TwitterManager.Username = null;
         TwitterManager.Password = null;

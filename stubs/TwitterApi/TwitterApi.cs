@@ -14,7 +14,7 @@ using System.Xml.Linq;
 
 public class TwitterApi
 {
-    // Each status posted, as it was answered.
+    // Each status posted, as it was answered; added before the answer is written.
     public readonly List<XElement> Statuses = new List<XElement>();
 
     private readonly XElement users;
@@ -83,10 +83,7 @@ public class TwitterApi
                 new XElement("created_at", DateTime.UtcNow.ToString("ddd MMM dd HH:mm:ss +0000 yyyy", CultureInfo.InvariantCulture)),
                 new XElement("text", text),
                 new XElement("user", new XElement("screen_name", author.Element("screen_name").Value)));
-            lock (Statuses)
-            {
-                Statuses.Add(status);
-            }
+            Statuses.Add(status);
             Write(stream, "200 OK", String.Empty, status.ToString());
             return;
         }
