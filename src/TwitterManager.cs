@@ -152,10 +152,13 @@ namespace Velvetia.Threeter
                 // Faz a chamada da API
                 HttpWebResponse webResponse = GetWebResponse("statuses/update.xml?source=threeter&status=" + Uri.EscapeDataString(message ?? String.Empty), "POST");
 
-                // Recupera a resposta
-                StreamReader reader = new StreamReader(webResponse.GetResponseStream());
-                result = reader.ReadToEnd();
-                reader.Close();
+                // Recupera a resposta; a resposta é fechada mesmo se a leitura falhar
+                using (webResponse)
+                {
+                    StreamReader reader = new StreamReader(webResponse.GetResponseStream());
+                    result = reader.ReadToEnd();
+                    reader.Close();
+                }
 
                 // Em caso de sucesso
                 if (result.Contains("<status>"))
@@ -203,11 +206,14 @@ namespace Velvetia.Threeter
                 //Faz a chamada da API
                 HttpWebResponse webResponse = GetWebResponse("users/show/" + username + ".xml", "GET");
 
-                //Recupera a resposta
-                StreamReader reader = new StreamReader(webResponse.GetResponseStream());
+                //Recupera a resposta; a resposta é fechada mesmo se a leitura falhar
+                using (webResponse)
+                {
+                    StreamReader reader = new StreamReader(webResponse.GetResponseStream());
 
-                xmlResult.LoadXml(reader.ReadToEnd());
-                reader.Close();
+                    xmlResult.LoadXml(reader.ReadToEnd());
+                    reader.Close();
+                }
 
                 // Preenche os dados
                 UserInfo userInfo = new UserInfo();
@@ -265,9 +271,10 @@ namespace Velvetia.Threeter
             DateTime dateTime = DateTime.Parse(arrayData[1] + " " + arrayData[2] + " " + arrayData[5]);
             dateTime = DateTime.Parse(dateTime.ToString("yyyy-MM-dd") + " " + arrayData[3]);
             // Example: "Mon Mar 15 11:48:02 +0000 2010" with a local offset of -3 hours gives
-            // 08:48:02. The last field reads as 0, and the whole local offset is added, minutes
-            // included.
-            return dateTime.AddHours(TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).TotalHours - Convert.ToInt32(arrayData[4]));
+            // 08:48:02. The offset field is hhmm: it is taken off to reach UTC, and then the
+            // local offset of that date is added, minutes and daylight saving included.
+            int offset = Convert.ToInt32(arrayData[4]);
+            return DateTime.SpecifyKind(dateTime.AddHours(-(offset / 100)).AddMinutes(-(offset % 100)), DateTimeKind.Utc).ToLocalTime();
         }
     }
 }

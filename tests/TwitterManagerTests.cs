@@ -15,10 +15,12 @@ public class TwitterManagerTests
     }
 
     [Fact]
-    public void ParseDateTimeAddsTheWholeLocalOffset()
+    public void ParseDateTimeUsesBothOffsetsOfTheDate()
     {
-        DateTime expected = new DateTime(2010, 3, 15, 11, 48, 2) + TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now);
-        Assert.Equal(expected, TwitterManager.ParseDateTime("Mon Mar 15 11:48:02 +0000 2010"));
+        // .ci/run sets a zone with half hours and daylight saving, so March and July differ.
+        Assert.Equal(new DateTime(2010, 3, 15, 11, 48, 2, DateTimeKind.Utc).ToLocalTime(), TwitterManager.ParseDateTime("Mon Mar 15 11:48:02 +0000 2010"));
+        Assert.Equal(new DateTime(2010, 7, 15, 11, 48, 2, DateTimeKind.Utc).ToLocalTime(), TwitterManager.ParseDateTime("Thu Jul 15 11:48:02 +0000 2010"));
+        Assert.Equal(new DateTime(2010, 7, 15, 15, 18, 2, DateTimeKind.Utc).ToLocalTime(), TwitterManager.ParseDateTime("Thu Jul 15 11:48:02 -0330 2010"));
         Assert.Throws<IndexOutOfRangeException>(() => TwitterManager.ParseDateTime("Mar 15 2010"));
     }
 
