@@ -244,14 +244,14 @@ namespace Velvetia.Threeter
         public static HttpWebResponse GetWebResponse(String urlParameters, String method)
         {
             //Objeto para chamada das funções do Twitter
-            HttpWebRequest protoHttpWebRequest = WebRequest.Create(ApiUrl + urlParameters) as HttpWebRequest;
+            HttpWebRequest httpWebRequest = WebRequest.Create(ApiUrl + urlParameters) as HttpWebRequest;
 
             //Envio os dados para a API do Twitter
-            protoHttpWebRequest.Method = method;
+            httpWebRequest.Method = method;
             // Credentials are read at call time, so TestLogin's temporary values apply to this
             // request.
-            protoHttpWebRequest.Credentials = new NetworkCredential(TwitterManager.Username, TwitterManager.Password);
-            return protoHttpWebRequest.GetResponse() as HttpWebResponse;
+            httpWebRequest.Credentials = new NetworkCredential(TwitterManager.Username, TwitterManager.Password);
+            return httpWebRequest.GetResponse() as HttpWebResponse;
         }
 
         /// <summary>
