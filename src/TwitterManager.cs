@@ -265,7 +265,7 @@ namespace Velvetia.Threeter
         {
             // Fields are taken by position: weekday, month, day, time, offset, year. An input with
             // fewer than six space-separated parts throws IndexOutOfRangeException.
-            String[] arrayData = value.Split(Convert.ToChar(" "));
+            String[] arrayData = value.Split(' ');
             // Parses only month, day and year, such as "Mar 15 2010", so the time of day is added
             // in the next step.
             DateTime dateTime = DateTime.Parse(arrayData[1] + " " + arrayData[2] + " " + arrayData[5]);
