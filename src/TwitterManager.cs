@@ -173,7 +173,7 @@ namespace Velvetia.Threeter
             return result;
         }
         /// <summary>
-        /// Atualiza a classe LoggedInfoUser com a última informação do usuário atual
+        /// Atualiza a classe LoggedUserInfo com a última informação do usuário atual
         /// </summary>
         public static void UpdateLoggedUserInfo()
         {
@@ -182,7 +182,7 @@ namespace Velvetia.Threeter
             UpdateLoggedUserInfo(null);
         }
         /// <summary>
-        /// Atualiza a classe LoggedInfoUser com a última informação do usuário atual
+        /// Atualiza a classe LoggedUserInfo com a última informação do usuário atual
         /// </summary>
         public static void UpdateLoggedUserInfo(Object obj)
         {
